@@ -70,7 +70,7 @@ namespace PlayerMithrix
 			Assets.PopulateAssets();
 			RegisterStates();
 			RegisterCharacter();
-			Skins.RegisterDefaultSkin();
+			Skins.RegisterSkins();
 			RegisterProjectiles();
 			CreateMaster();
 		}
@@ -212,6 +212,7 @@ namespace PlayerMithrix
 			LoadoutAPI.AddSkill(typeof(EntityStates.Mithrix.LunarSledge));
 			LoadoutAPI.AddSkill(typeof(EntityStates.Mithrix.LunarShards));
 			LoadoutAPI.AddSkill(typeof(EntityStates.Mithrix.LunarAgility));
+			LoadoutAPI.AddSkill(typeof(EntityStates.Mithrix.CrushingLeap));
 			LoadoutAPI.AddSkill(typeof(EntityStates.Mithrix.FireShotgun));
 		}
 
