@@ -329,7 +329,7 @@ namespace RoR2
 		{
 			var body = prefab.AddComponent<CharacterBody>();
 			(body.baseMaxHealth, body.baseMoveSpeed, body.baseDamage, body.baseAttackSpeed, body.baseJumpPower) = (health, moveSpeed, 12f, 1f, 15f);
-			With(prefab, typeof(TeamComponent), typeof(HealthComponent));
+			With(prefab, typeof(TeamComponent), typeof(HealthComponent), typeof(UnityEngine.Networking.NetworkIdentity));
 			prefab.AddComponent<CameraTargetParams>().cameraParams = ScriptableObject.CreateInstance<CharacterCameraParams>();
 			return body;
 		}
@@ -484,6 +484,8 @@ namespace EntityStates
 		protected CharacterDirection characterDirection => GetComponent<CharacterDirection>();
 		protected InputBankTest inputBank => GetComponent<InputBankTest>();
 		protected SkillLocator skillLocator => GetComponent<SkillLocator>();
+
+		protected bool isAuthority => GetComponent<UnityEngine.Networking.NetworkIdentity>().hasAuthority;
 
 		protected T GetComponent<T>() => outer.GetComponent<T>();
 

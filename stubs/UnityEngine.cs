@@ -447,7 +447,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-	public class NetworkIdentity : Component { }
+	// No networking: this machine has authority over every object, unless a test says another machine has it.
+	public class NetworkIdentity : Component { public bool hasAuthority = true; }
 }
 
 // Namespaces the plug-in names in `using` and nothing else: a namespace reaches another assembly only through a type.

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using EntityStates;
 using EntityStates.Mithrix;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 // Each skill as the game starts it: its ExecuteIfReady on a body spawned from the registered survivor, stepped to its end.
@@ -113,5 +116,24 @@ public class SkillTests
 
 		AssertFired(FireShotgun.pelletCount, "TrackingWisp", Damage * FireShotgun.damageCoefficient);
 		Assert.Equal(FireShotgun.pelletCount, fired.Select(w => (w.rotation * Vector3.forward).x).Distinct().Count());
+	}
+
+	// Every machine in a multiplayer game runs Mithrix's states: only the one with authority over him strikes.
+	[Theory]
+	[InlineData(typeof(LunarSledge), "Weapon")]
+	[InlineData(typeof(LunarShards), "Weapon")]
+	[InlineData(typeof(FireShotgun), "Weapon")]
+	[InlineData(typeof(CrushingLeap), "Body")]
+	public void SkillsStrikeOnlyFromTheMachineWithAuthority(Type state, string machineName)
+	{
+		var near = Host.Spawn(Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody"), new Vector3(0f, 0f, 3f), TeamIndex.Monster).GetComponent<HealthComponent>();
+		float full = near.health;
+		mithrix.GetComponent<NetworkIdentity>().hasAuthority = false;
+
+		EntityStateMachine.FindByCustomName(mithrix, machineName).SetNextState((EntityState)Activator.CreateInstance(state));
+		Host.RunToEnd(mithrix, machineName);
+
+		Assert.Equal(full, near.health);
+		Assert.Empty(fired);
 	}
 }

@@ -41,14 +41,17 @@ namespace PlayerMithrix
 
         protected virtual void OnHit()
         {
-            new BlastAttack
+            if (isAuthority)
             {
-                attacker = gameObject,
-                teamIndex = GetTeam(),
-                position = transform.position + characterDirection.forward * reach,
-                radius = reach,
-                baseDamage = damageStat * coefficient
-            }.Fire();
+                new BlastAttack
+                {
+                    attacker = gameObject,
+                    teamIndex = GetTeam(),
+                    position = transform.position + characterDirection.forward * reach,
+                    radius = reach,
+                    baseDamage = damageStat * coefficient
+                }.Fire();
+            }
         }
     }
 }

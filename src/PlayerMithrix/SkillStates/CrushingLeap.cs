@@ -60,17 +60,20 @@ namespace EntityStates.Mithrix
 			}
 			characterMotor.rootMotion += toTarget;
 			crashing = false;
-			for (int i = 0; i < quakeCount; i++)
+			if (isAuthority)
 			{
-				Vector3 direction = Quaternion.AngleAxis(360f / quakeCount * i, Vector3.up) * characterDirection.forward;
-				ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+				for (int i = 0; i < quakeCount; i++)
 				{
-					projectilePrefab = MithrixPlugin.quakePrefab,
-					position = target,
-					rotation = Quaternion.LookRotation(direction),
-					owner = gameObject,
-					damage = damageStat * projectileDamageCoefficient
-				});
+					Vector3 direction = Quaternion.AngleAxis(360f / quakeCount * i, Vector3.up) * characterDirection.forward;
+					ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+					{
+						projectilePrefab = MithrixPlugin.quakePrefab,
+						position = target,
+						rotation = Quaternion.LookRotation(direction),
+						owner = gameObject,
+						damage = damageStat * projectileDamageCoefficient
+					});
+				}
 			}
 			outer.SetNextStateToMain();
 		}

@@ -18,17 +18,20 @@ namespace EntityStates.Mithrix
 			base.OnEnter();
 			duration = baseDuration / attackSpeedStat;
 			Ray aimRay = GetAimRay();
-			for (int i = 0; i < pelletCount; i++)
+			if (isAuthority)
 			{
-				Vector3 direction = Quaternion.AngleAxis((i - (pelletCount - 1) / 2f) * spreadAngle, Vector3.up) * aimRay.direction;
-				ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+				for (int i = 0; i < pelletCount; i++)
 				{
-					projectilePrefab = MithrixPlugin.wispPrefab,
-					position = aimRay.origin,
-					rotation = Quaternion.LookRotation(direction),
-					owner = gameObject,
-					damage = damageStat * damageCoefficient
-				});
+					Vector3 direction = Quaternion.AngleAxis((i - (pelletCount - 1) / 2f) * spreadAngle, Vector3.up) * aimRay.direction;
+					ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+					{
+						projectilePrefab = MithrixPlugin.wispPrefab,
+						position = aimRay.origin,
+						rotation = Quaternion.LookRotation(direction),
+						owner = gameObject,
+						damage = damageStat * damageCoefficient
+					});
+				}
 			}
 		}
 

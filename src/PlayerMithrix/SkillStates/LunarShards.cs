@@ -16,14 +16,17 @@ namespace EntityStates.Mithrix
 			base.OnEnter();
 			duration = baseDuration / attackSpeedStat;
 			Ray aimRay = GetAimRay();
-			ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+			if (isAuthority)
 			{
-				projectilePrefab = MithrixPlugin.shardPrefab,
-				position = aimRay.origin,
-				rotation = Quaternion.LookRotation(aimRay.direction),
-				owner = gameObject,
-				damage = damageStat * damageCoefficient
-			});
+				ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+				{
+					projectilePrefab = MithrixPlugin.shardPrefab,
+					position = aimRay.origin,
+					rotation = Quaternion.LookRotation(aimRay.direction),
+					owner = gameObject,
+					damage = damageStat * damageCoefficient
+				});
+			}
 		}
 
 		public override void FixedUpdate()
