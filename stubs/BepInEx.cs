@@ -109,7 +109,7 @@ namespace BepInEx.Configuration
 
 	public class ConfigDescription
 	{
-		public ConfigDescription(string description, AcceptableValueBase acceptableValues, params object[] tags) => Description = description;
+		public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags) => Description = description;
 
 		public string Description { get; }
 	}

@@ -77,15 +77,15 @@ namespace PlayerMithrix
 
 		private void ReadConfig()
         {
-			originalSize = Config.Bind<bool>(new ConfigDefinition("10 - Misc", "Original Size"), false, new ConfigDescription("Keeps the original size of Mithrix", null, Array.Empty<object>()));
-			baseHealth = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Health"), 110f, new ConfigDescription("Base health", null, Array.Empty<object>()));
-			healthGrowth = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Health growth"), 33f, new ConfigDescription("Health per level", null, Array.Empty<object>()));
-			baseArmor = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Armor"), 20f, new ConfigDescription("Base armor", null, Array.Empty<object>()));
-			baseDamage = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Damage"), 15f, new ConfigDescription("Base damage", null, Array.Empty<object>()));
-			baseAttackSpeed = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Attack Speed"), 1f, new ConfigDescription("Base attack speed", null, Array.Empty<object>()));
-			damageGrowth = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Damage growth"), 3f, new ConfigDescription("Damage per level", null, Array.Empty<object>()));
-			baseRegen = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Regen"), 2.5f, new ConfigDescription("Base HP regen", null, Array.Empty<object>()));
-			regenGrowth = Config.Bind<float>(new ConfigDefinition("01 - General Settings", "Regen growth"), 0.5f, new ConfigDescription("HP regen per level", null, Array.Empty<object>()));
+			originalSize = Config.Bind(new ConfigDefinition("10 - Misc", "Original Size"), false, new ConfigDescription("Keeps the original size of Mithrix"));
+			baseHealth = Config.Bind(new ConfigDefinition("01 - General Settings", "Health"), 110f, new ConfigDescription("Base health"));
+			healthGrowth = Config.Bind(new ConfigDefinition("01 - General Settings", "Health growth"), 33f, new ConfigDescription("Health per level"));
+			baseArmor = Config.Bind(new ConfigDefinition("01 - General Settings", "Armor"), 20f, new ConfigDescription("Base armor"));
+			baseDamage = Config.Bind(new ConfigDefinition("01 - General Settings", "Damage"), 15f, new ConfigDescription("Base damage"));
+			baseAttackSpeed = Config.Bind(new ConfigDefinition("01 - General Settings", "Attack Speed"), 1f, new ConfigDescription("Base attack speed"));
+			damageGrowth = Config.Bind(new ConfigDefinition("01 - General Settings", "Damage growth"), 3f, new ConfigDescription("Damage per level"));
+			baseRegen = Config.Bind(new ConfigDefinition("01 - General Settings", "Regen"), 2.5f, new ConfigDescription("Base HP regen"));
+			regenGrowth = Config.Bind(new ConfigDefinition("01 - General Settings", "Regen growth"), 0.5f, new ConfigDescription("HP regen per level"));
 		}
 
 		private void RegisterCharacter()
