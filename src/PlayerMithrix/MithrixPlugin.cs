@@ -93,31 +93,31 @@ namespace PlayerMithrix
 			myCharacter = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/CharacterBodies/BrotherBody"), "Prefabs/CharacterBodies/BrotherBody", true);
 			characterDisplay = PrefabAPI.InstantiateClone(myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject, "BrotherDisplay", true);
 			characterDisplay.AddComponent<MenuAnim>();
-			SetStateOnHurt component = myCharacter.GetComponent<SetStateOnHurt>();
-			component.canBeHitStunned = false;
-			component.canBeStunned = true;
-			component.canBeFrozen = true;
+			SetStateOnHurt setStateOnHurt = myCharacter.GetComponent<SetStateOnHurt>();
+			setStateOnHurt.canBeHitStunned = false;
+			setStateOnHurt.canBeStunned = true;
+			setStateOnHurt.canBeFrozen = true;
 			Debug.Log("Added hit states to SetStateOnHurt component");
-			CharacterBody component2 = myCharacter.GetComponent<CharacterBody>();
-			component2.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
+			CharacterBody characterBody = myCharacter.GetComponent<CharacterBody>();
+			characterBody.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
 			Debug.Log("Made CharacterBody immune to executes");
 			myCharacter.GetComponent<EntityStateMachine>().mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
 			Debug.Log("Swapped to generic mainstate to fix controls");
 			myCharacter.GetComponentInChildren<Interactor>().maxInteractionDistance = 5f;
 			Debug.Log("Set max interaction distance");
-			component2.portraitIcon = Assets.charPortrait.texture;
+			characterBody.portraitIcon = Assets.charPortrait.texture;
 			Debug.Log("Set portrait");
 			if (!originalSize.Value)
 			{
 				myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.localScale = Vector3.one * 0.5f;
 				myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.Translate(new Vector3(0f, 3.5f, 0f));
-				component2.aimOriginTransform.Translate(new Vector3(0f, -2.5f, 0f));
+				characterBody.aimOriginTransform.Translate(new Vector3(0f, -2.5f, 0f));
 				Debug.Log("Shrank model");
-				component2.baseJumpPower = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().baseJumpPower;
-				component2.baseMoveSpeed = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().baseMoveSpeed;
-				component2.levelMoveSpeed = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().levelMoveSpeed;
-				component2.GetComponent<CharacterDirection>().turnSpeed = 500f;
-				component2.sprintingSpeedMultiplier = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().sprintingSpeedMultiplier;
+				characterBody.baseJumpPower = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().baseJumpPower;
+				characterBody.baseMoveSpeed = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().baseMoveSpeed;
+				characterBody.levelMoveSpeed = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().levelMoveSpeed;
+				characterBody.GetComponent<CharacterDirection>().turnSpeed = 500f;
+				characterBody.sprintingSpeedMultiplier = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().sprintingSpeedMultiplier;
 				Debug.Log("Set movement values");
 				myCharacter.GetComponentInChildren<CharacterMotor>().mass = 300f;
 				Debug.Log("Set mass");
@@ -125,21 +125,17 @@ namespace PlayerMithrix
 				cameraParams.pivotVerticalOffset += 1f;
 				myCharacter.GetComponent<CameraTargetParams>().cameraParams = cameraParams;
 				Debug.Log("Set camera params");
-				KinematicCharacterController.KinematicCharacterMotor[] componentsInChildren = myCharacter.GetComponentsInChildren<KinematicCharacterController.KinematicCharacterMotor>();
-				foreach (KinematicCharacterController.KinematicCharacterMotor obj in componentsInChildren)
+				foreach (KinematicCharacterController.KinematicCharacterMotor motor in myCharacter.GetComponentsInChildren<KinematicCharacterController.KinematicCharacterMotor>())
 				{
-					float num = obj.Capsule.radius * 0.25f;
-					float num2 = obj.Capsule.height * 0.25f;
-					float yOffset = 0f;
-					obj.SetCapsuleDimensions(num, num2, yOffset);
+					motor.SetCapsuleDimensions(motor.Capsule.radius * 0.25f, motor.Capsule.height * 0.25f, yOffset: 0f);
 				}
 				Debug.Log("Set capsule dimensions for character motors");
 			}
-			component2.SetSpreadBloom(0f, false);
-			component2.spreadBloomCurve = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomCurve;
-			component2.spreadBloomDecayTime = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomDecayTime;
+			characterBody.SetSpreadBloom(0f, false);
+			characterBody.spreadBloomCurve = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomCurve;
+			characterBody.spreadBloomDecayTime = Resources.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomDecayTime;
 			Debug.Log("Set crosshair values");
-			component2.hullClassification = HullClassification.Human;
+			characterBody.hullClassification = HullClassification.Human;
 			Debug.Log("Set hull class");
 			characterDisplay.transform.localScale = Vector3.one * 0.3f;
 			characterDisplay.AddComponent<NetworkIdentity>();
@@ -172,21 +168,21 @@ namespace PlayerMithrix
 			LanguageAPI.Add("MITHRIX_NAME", "Mithrix");
 			LanguageAPI.Add("MITHRIX_DESCRIPTION", pickup);
 			LanguageAPI.Add("MITHRIX_SUBTITLE", "King of Nothing");
-			component2.name = "MITHRIX_NAME";
-			component2.baseNameToken = "MITHRIX_NAME";
-			component2.subtitleNameToken = "MITHRIX_SUBTITLE";
-			component2.crosshairPrefab = mithrixCrosshair;
-			component2.baseMaxHealth = baseHealth.Value;
-			component2.levelMaxHealth = healthGrowth.Value;
-			component2.baseRegen = baseRegen.Value;
-			component2.levelRegen = regenGrowth.Value;
-			component2.baseDamage = baseDamage.Value;
-			component2.levelDamage = damageGrowth.Value;
-			component2.baseArmor = baseArmor.Value;
-			component2.baseAttackSpeed = baseAttackSpeed.Value;
-			component2.levelArmor = 1f;
-			component2.baseCrit = 1f;
-			component2.preferredPodPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().preferredPodPrefab;
+			characterBody.name = "MITHRIX_NAME";
+			characterBody.baseNameToken = "MITHRIX_NAME";
+			characterBody.subtitleNameToken = "MITHRIX_SUBTITLE";
+			characterBody.crosshairPrefab = mithrixCrosshair;
+			characterBody.baseMaxHealth = baseHealth.Value;
+			characterBody.levelMaxHealth = healthGrowth.Value;
+			characterBody.baseRegen = baseRegen.Value;
+			characterBody.levelRegen = regenGrowth.Value;
+			characterBody.baseDamage = baseDamage.Value;
+			characterBody.levelDamage = damageGrowth.Value;
+			characterBody.baseArmor = baseArmor.Value;
+			characterBody.baseAttackSpeed = baseAttackSpeed.Value;
+			characterBody.levelArmor = 1f;
+			characterBody.baseCrit = 1f;
+			characterBody.preferredPodPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().preferredPodPrefab;
 			Debug.Log("Registered char info");
 			SurvivorAPI.AddSurvivor(new SurvivorDef
 			{
