@@ -226,10 +226,10 @@ namespace PlayerMithrix
 
 		private void PrimarySetup()
 		{
-			SkillLocator component = myCharacter.GetComponent<SkillLocator>();
-			string text = "<style=cIsUtility>Agile</style>. Swing the great Lunar Sledge down, dealing <style=cIsDamage>" + EntityStates.Mithrix.LunarSledge.damageCoefficient * 100f + "% damage</style> and restoring <style=cIsUtility> " + EntityStates.Mithrix.LunarSledge.shardsToCharge + " Lunar Shards</style>.";
+			SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+			string description = "<style=cIsUtility>Agile</style>. Swing the great Lunar Sledge down, dealing <style=cIsDamage>" + EntityStates.Mithrix.LunarSledge.damageCoefficient * 100f + "% damage</style> and restoring <style=cIsUtility> " + EntityStates.Mithrix.LunarSledge.shardsToCharge + " Lunar Shards</style>.";
 			LanguageAPI.Add("MITHRIX_PRIMARY_SLEDGE_NAME", "Lunar Sledge");
-			LanguageAPI.Add("MITHRIX_PRIMARY_SLEDGE_DESCRIPTION", text);
+			LanguageAPI.Add("MITHRIX_PRIMARY_SLEDGE_DESCRIPTION", description);
 			SkillDef skillDef = ScriptableObject.CreateInstance<SkillDef>();
 			skillDef.activationState = new SerializableEntityStateType(typeof(EntityStates.Mithrix.LunarSledge));
 			skillDef.activationStateMachineName = "Weapon";
@@ -252,12 +252,12 @@ namespace PlayerMithrix
 			skillDef.skillName = "MITHRIX_PRIMARY_SLEDGE_NAME";
 			skillDef.skillNameToken = "MITHRIX_PRIMARY_SLEDGE_NAME";
 			LoadoutAPI.AddSkillDef(skillDef);
-			component.primary = myCharacter.AddComponent<GenericSkill>();
+			skillLocator.primary = myCharacter.AddComponent<GenericSkill>();
 			SkillFamily skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
 			skillFamily.variants = new SkillFamily.Variant[1];
 			LoadoutAPI.AddSkillFamily(skillFamily);
-			component.primary.SetFieldValue("_skillFamily", skillFamily);
-			component.primary.skillFamily.variants[0] = new SkillFamily.Variant
+			skillLocator.primary.SetFieldValue("_skillFamily", skillFamily);
+			skillLocator.primary.skillFamily.variants[0] = new SkillFamily.Variant
 			{
 				skillDef = skillDef,
 				unlockableName = "",
@@ -267,10 +267,10 @@ namespace PlayerMithrix
 
 		private void SecondarySetup()
 		{
-			SkillLocator component = myCharacter.GetComponent<SkillLocator>();
-			string text = "<style=cIsUtility>Agile</style>. Fire from a stock of <style=cIsUtility>homing Lunar Shards</style> that deal <style=cIsDamage>" + EntityStates.Mithrix.LunarShards.damageCoefficient * 100f + "% damage</style>.";
+			SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+			string description = "<style=cIsUtility>Agile</style>. Fire from a stock of <style=cIsUtility>homing Lunar Shards</style> that deal <style=cIsDamage>" + EntityStates.Mithrix.LunarShards.damageCoefficient * 100f + "% damage</style>.";
 			LanguageAPI.Add("MITHRIX_SECONDARY_SHARDS_NAME", "Lunar Shards");
-			LanguageAPI.Add("MITHRIX_SECONDARY_SHARDS_DESCRIPTION", text);
+			LanguageAPI.Add("MITHRIX_SECONDARY_SHARDS_DESCRIPTION", description);
 			SkillDef skillDef = ScriptableObject.CreateInstance<SkillDef>();
 			skillDef.activationState = new SerializableEntityStateType(typeof(EntityStates.Mithrix.LunarShards));
 			skillDef.activationStateMachineName = "Weapon";
@@ -293,12 +293,12 @@ namespace PlayerMithrix
 			skillDef.skillName = "MITHRIX_SECONDARY_SHARDS_NAME";
 			skillDef.skillNameToken = "MITHRIX_SECONDARY_SHARDS_NAME";
 			LoadoutAPI.AddSkillDef(skillDef);
-			component.secondary = myCharacter.AddComponent<GenericSkill>();
+			skillLocator.secondary = myCharacter.AddComponent<GenericSkill>();
 			SkillFamily skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
 			skillFamily.variants = new SkillFamily.Variant[1];
 			LoadoutAPI.AddSkillFamily(skillFamily);
-			component.secondary.SetFieldValue("_skillFamily", skillFamily);
-			component.secondary.skillFamily.variants[0] = new SkillFamily.Variant
+			skillLocator.secondary.SetFieldValue("_skillFamily", skillFamily);
+			skillLocator.secondary.skillFamily.variants[0] = new SkillFamily.Variant
 			{
 				skillDef = skillDef,
 				unlockableName = "",
@@ -308,10 +308,10 @@ namespace PlayerMithrix
 
 		private void UtilitySetup()
 		{
-			SkillLocator component = myCharacter.GetComponent<SkillLocator>();
-			string notes = "Using the low gravity of the moon, <style=cIsUtility>shift</style> a moderate distance. Hold up to <style=cIsUtility>3</style> charges.";
+			SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+			string description = "Using the low gravity of the moon, <style=cIsUtility>shift</style> a moderate distance. Hold up to <style=cIsUtility>3</style> charges.";
 			LanguageAPI.Add("MITHRIX_UTILITY_AGILITY_NAME", "Lunar Agility");
-			LanguageAPI.Add("MITHRIX_UTILITY_AGILITY_DESCRIPTION", notes);
+			LanguageAPI.Add("MITHRIX_UTILITY_AGILITY_DESCRIPTION", description);
 			SkillDef skillDef = ScriptableObject.CreateInstance<SkillDef>();
 			skillDef.activationState = new SerializableEntityStateType(typeof(EntityStates.Mithrix.LunarAgility));
 			skillDef.activationStateMachineName = "Body";
@@ -335,12 +335,12 @@ namespace PlayerMithrix
 			skillDef.skillName = "MITHRIX_UTILITY_AGILITY_NAME";
 			skillDef.skillNameToken = "MITHRIX_UTILITY_AGILITY_NAME";
 			LoadoutAPI.AddSkillDef(skillDef);
-			component.utility = myCharacter.AddComponent<GenericSkill>();
+			skillLocator.utility = myCharacter.AddComponent<GenericSkill>();
 			SkillFamily skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
 			skillFamily.variants = new SkillFamily.Variant[1];
 			LoadoutAPI.AddSkillFamily(skillFamily);
-			component.utility.SetFieldValue("_skillFamily", skillFamily);
-			component.utility.skillFamily.variants[0] = new SkillFamily.Variant
+			skillLocator.utility.SetFieldValue("_skillFamily", skillFamily);
+			skillLocator.utility.skillFamily.variants[0] = new SkillFamily.Variant
 			{
 				skillDef = skillDef,
 				unlockableName = "",
@@ -350,10 +350,10 @@ namespace PlayerMithrix
 
 		private void SpecialSetup()
 		{
-			SkillLocator component = myCharacter.GetComponent<SkillLocator>();
-			string text = "<style=cIsUtility>Leap</style> high into the air, gaining <style=cIsUtility>massive armor</style> followed by <style=cIsUtility>invulnerability</style>. Choose a point to land and crash down, releasing <style=cIsUtility>ground quakes</style> for <style=cIsDamage>" + EntityStates.Mithrix.CrushingLeap.projectileDamageCoefficient * 100f + "% damage each</style>.";
+			SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+			string description = "<style=cIsUtility>Leap</style> high into the air, gaining <style=cIsUtility>massive armor</style> followed by <style=cIsUtility>invulnerability</style>. Choose a point to land and crash down, releasing <style=cIsUtility>ground quakes</style> for <style=cIsDamage>" + EntityStates.Mithrix.CrushingLeap.projectileDamageCoefficient * 100f + "% damage each</style>.";
 			LanguageAPI.Add("MITHRIX_SPECIAL_CRUSH_NAME", "Crushing Leap");
-			LanguageAPI.Add("MITHRIX_SPECIAL_CRUSH_DESCRIPTION", text);
+			LanguageAPI.Add("MITHRIX_SPECIAL_CRUSH_DESCRIPTION", description);
 			SkillDef skillDef = ScriptableObject.CreateInstance<SkillDef>();
 			skillDef.activationState = new SerializableEntityStateType(typeof(EntityStates.Mithrix.CrushingLeap));
 			skillDef.activationStateMachineName = "Body";
@@ -376,12 +376,12 @@ namespace PlayerMithrix
 			skillDef.skillName = "MITHRIX_SPECIAL_CRUSH_NAME";
 			skillDef.skillNameToken = "MITHRIX_SPECIAL_CRUSH_NAME";
 			LoadoutAPI.AddSkillDef(skillDef);
-			component.special = myCharacter.AddComponent<GenericSkill>();
+			skillLocator.special = myCharacter.AddComponent<GenericSkill>();
 			SkillFamily skillFamily = ScriptableObject.CreateInstance<SkillFamily>();
 			skillFamily.variants = new SkillFamily.Variant[1];
 			LoadoutAPI.AddSkillFamily(skillFamily);
-			component.special.SetFieldValue("_skillFamily", skillFamily);
-			component.special.skillFamily.variants[0] = new SkillFamily.Variant
+			skillLocator.special.SetFieldValue("_skillFamily", skillFamily);
+			skillLocator.special.skillFamily.variants[0] = new SkillFamily.Variant
 			{
 				skillDef = skillDef,
 				unlockableName = "",
