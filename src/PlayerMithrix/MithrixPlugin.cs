@@ -392,20 +392,20 @@ namespace PlayerMithrix
 		private void RegisterProjectiles()
 		{
 			shardPrefab = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/Projectiles/LunarShardProjectile"), "LunarShard", true);
-			ProjectileController component = shardPrefab.GetComponent<ProjectileController>();
-			if (component)
+			ProjectileController shardController = shardPrefab.GetComponent<ProjectileController>();
+			if (shardController)
 			{
-				component.procCoefficient = 1f;
+				shardController.procCoefficient = 1f;
 			}
-			ProjectileOverlapAttack component2 = shardPrefab.GetComponent<ProjectileOverlapAttack>();
-			if (component2)
+			ProjectileOverlapAttack shardOverlapAttack = shardPrefab.GetComponent<ProjectileOverlapAttack>();
+			if (shardOverlapAttack)
 			{
-				component2.damageCoefficient = 1f;
+				shardOverlapAttack.damageCoefficient = 1f;
 			}
-			ProjectileImpactExplosion component3 = shardPrefab.GetComponent<ProjectileImpactExplosion>();
-			if (component3)
+			ProjectileImpactExplosion shardImpactExplosion = shardPrefab.GetComponent<ProjectileImpactExplosion>();
+			if (shardImpactExplosion)
 			{
-				component3.blastDamageCoefficient = 1f;
+				shardImpactExplosion.blastDamageCoefficient = 1f;
 			}
 			quakePrefab = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/Projectiles/BrotherSunderWave"), "CrushQuake", true);
 			wispPrefab = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/Projectiles/GravekeeperTrackingFireball"), "TrackingWisp", true);
@@ -428,21 +428,21 @@ namespace PlayerMithrix
 			boomerangProjectile.travelSpeed = 60f;
 			healWispGhost = PrefabAPI.InstantiateClone(Resources.Load<GameObject>("Prefabs/ProjectileGhosts/GravekeeperTrackingFireballGhost"), "HealingWispGhost", true);
 			healWispGhost.AddComponent<NetworkIdentity>();
-			ParticleSystem[] componentsInChildren = healWispGhost.GetComponentsInChildren<ParticleSystem>();
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			ParticleSystem[] particleSystems = healWispGhost.GetComponentsInChildren<ParticleSystem>();
+			for (int i = 0; i < particleSystems.Length; i++)
 			{
-				if (componentsInChildren[i])
+				if (particleSystems[i])
 				{
-					ParticleSystem.MainModule main = componentsInChildren[i].main;
+					ParticleSystem.MainModule main = particleSystems[i].main;
 					main.startColor = HEAL_COLOR;
 				}
 			}
-			Light[] componentsInChildren2 = healWispGhost.GetComponentsInChildren<Light>();
-			for (int i = 0; i < componentsInChildren2.Length; i++)
+			Light[] lights = healWispGhost.GetComponentsInChildren<Light>();
+			for (int i = 0; i < lights.Length; i++)
 			{
-				if (componentsInChildren2[i])
+				if (lights[i])
 				{
-					componentsInChildren2[i].color = HEAL_COLOR;
+					lights[i].color = HEAL_COLOR;
 				}
 			}
 			projectileController.ghostPrefab = healWispGhost;
