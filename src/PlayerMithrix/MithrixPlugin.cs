@@ -469,14 +469,14 @@ namespace PlayerMithrix
 		{
 			internal void OnEnable()
 			{
-				if (base.gameObject.transform.parent.gameObject.name == "CharacterPad")
+				if (gameObject.transform.parent.gameObject.name == "CharacterPad")
 				{
 					StartCoroutine(SpawnAnim());
 				}
 			}
 			private IEnumerator SpawnAnim()
 			{
-				Animator tempAnim = GetComponentInChildren<Animator>();
+				Animator animator = GetComponentInChildren<Animator>();
 				Transform effectOrigin = gameObject.transform;
 				ChildLocator childLocator = gameObject.GetComponentInChildren<ChildLocator>();
 				if (childLocator)
@@ -485,7 +485,7 @@ namespace PlayerMithrix
 				}
 				Instantiate<GameObject>(EntityStates.BrotherMonster.ThroneSpawnState.spawnEffectPrefab, effectOrigin.position, Quaternion.identity);
 				Util.PlayScaledSound(EntityStates.BrotherMonster.ThroneSpawnState.muzzleString, gameObject, 1.5f);
-				PlayAnimation("Body", "ThroneToIdle", "ThroneToIdle.playbackrate", EntityStates.BrotherMonster.ThroneSpawnState.duration, tempAnim);
+				PlayAnimation("Body", "ThroneToIdle", "ThroneToIdle.playbackrate", EntityStates.BrotherMonster.ThroneSpawnState.duration, animator);
 				yield break;
 			}
 			private void PlayAnimation(string layerName, string animationStateName, string playbackRateParam, float duration, Animator animator)

@@ -54,7 +54,7 @@ namespace PlayerMithrix
 
             CharacterModel characterModel = modelTransform.GetComponent<CharacterModel>();
 
-            if (!!modelTransform.GetComponent<ModelSkinController>())
+            if (modelTransform.GetComponent<ModelSkinController>())
             {
                 UnityEngine.Object.Destroy(modelTransform.GetComponent<ModelSkinController>());
             }
