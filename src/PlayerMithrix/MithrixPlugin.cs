@@ -25,7 +25,7 @@ namespace PlayerMithrix
 		"BuffAPI",
 		"EffectAPI"
 	})]
-	[BepInPlugin("com.dalrivik.PlayableMithrix", "Playable Mithrix", "0.0.1")]
+	[BepInPlugin(MODUID, "Playable Mithrix", "0.0.1")]
 	public class MithrixPlugin : BaseUnityPlugin
 	{
 		public const string MODUID = "com.dalrivik.PlayableMithrix";
