@@ -160,13 +160,13 @@ namespace PlayerMithrix
 				PrefabAPI.RegisterNetworkPrefab(mithrixCrosshair);
 			}
 			Debug.Log("Registered network items");
-			string pickup = "The King of Nothing descends from his lunar throne to test himself against the creatures of the planet." + "<color=#CCD3E0>" + Environment.NewLine + Environment.NewLine;
-			pickup += "< ! > The slow, steady swings of the Lunar Sledge do consistent damage and recharge your Lunar Shards faster." + Environment.NewLine + Environment.NewLine;
-			pickup += "< ! > Lunar Shard stacks recharge quickly, but only one by one. Alternate between Shard volleys and Sledge swings to keep your offense up." + Environment.NewLine + Environment.NewLine;
-			pickup += "< ! > Lunar Agility shifts Mithrix in the direction of movement for fast, accurate positioning." + Environment.NewLine + Environment.NewLine;
-			pickup += "< ! > Crushing Leap can be used for movement, getting out of a tight spot and destroying large groups of creatures all at once." + "</color>" + Environment.NewLine;
+			string description = "The King of Nothing descends from his lunar throne to test himself against the creatures of the planet." + "<color=#CCD3E0>" + Environment.NewLine + Environment.NewLine;
+			description += "< ! > The slow, steady swings of the Lunar Sledge do consistent damage and recharge your Lunar Shards faster." + Environment.NewLine + Environment.NewLine;
+			description += "< ! > Lunar Shard stacks recharge quickly, but only one by one. Alternate between Shard volleys and Sledge swings to keep your offense up." + Environment.NewLine + Environment.NewLine;
+			description += "< ! > Lunar Agility shifts Mithrix in the direction of movement for fast, accurate positioning." + Environment.NewLine + Environment.NewLine;
+			description += "< ! > Crushing Leap can be used for movement, getting out of a tight spot and destroying large groups of creatures all at once." + "</color>" + Environment.NewLine;
 			LanguageAPI.Add("MITHRIX_NAME", "Mithrix");
-			LanguageAPI.Add("MITHRIX_DESCRIPTION", pickup);
+			LanguageAPI.Add("MITHRIX_DESCRIPTION", description);
 			LanguageAPI.Add("MITHRIX_SUBTITLE", "King of Nothing");
 			characterBody.name = "MITHRIX_NAME";
 			characterBody.baseNameToken = "MITHRIX_NAME";
